@@ -1,0 +1,69 @@
+using UnityEngine;
+using easyar;
+
+public class CustomVoidARBehaviour : ImageTargetController
+{
+    private GameObject targetPrefab;
+    public GameObject TagetPrefab { get; set; }
+    private GameObject tempObject;
+    void Awake()
+    {
+        TargetFound += onFind;
+        TargetLost += onLost;
+    }
+
+    private void OnLoaded(Target target, bool status)
+    {
+        if (tempObject.GetComponent<LuaARBehaviour>())
+        {
+            tempObject.GetComponent<LuaARBehaviour>().OnLoaded(target, status);
+
+        }
+    }
+
+    private void OnUnLoaded(Target target, bool status)
+    {
+        if (tempObject.GetComponent<LuaARBehaviour>())
+        {
+            tempObject.GetComponent<LuaARBehaviour>().OnUnLoaded(target, status);
+        }
+    }
+
+    private void onFind()
+    {
+        EventManager.FireEvent("OnARFind", new CustomEventArgs() { target = this.gameObject });
+        if (!tempObject)
+        {
+            tempObject = GameObject.Instantiate(TagetPrefab);
+            tempObject.transform.SetParent(transform, false);
+        }
+        tempObject.SetActive(true);
+        if (tempObject.GetComponent<LuaARBehaviour>())
+        {
+            tempObject.GetComponent<LuaARBehaviour>().OnFind();
+        }
+
+    }
+    private void onLost()
+    {
+        EventManager.FireEvent("OnARLost", new CustomEventArgs() { target = this.gameObject });
+        if (tempObject)
+        {
+            tempObject.SetActive(false);
+            if (tempObject.GetComponent<LuaARBehaviour>())
+            {
+                tempObject.GetComponent<LuaARBehaviour>().OnLost();
+            }
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        TargetFound -= onFind;
+        TargetLost -= onLost;
+        TargetLoad -= OnLoaded;
+        TargetUnload -= OnUnLoaded;
+
+    }
+}

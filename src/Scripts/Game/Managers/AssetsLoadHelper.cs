@@ -1,0 +1,571 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using XLua;
+
+[Serializable]
+[LuaCallCSharp(GenFlag.No)]
+public class AssetsVersionObject
+{
+    public string UniqueName = "";
+    public string assetPath = "";
+    public int version;
+    public int versionRequire;
+    
+    public AssetsVersionObject clone()
+    {
+        return new AssetsVersionObject
+        {
+            UniqueName = UniqueName,
+            version = version,
+            versionRequire = versionRequire,
+            assetPath = assetPath
+        };
+    }
+}
+
+[Serializable]
+[LuaCallCSharp(GenFlag.No)]
+public class ARSceneVersionGroup
+{
+   public string basePath ="";
+   public string uniqueName ="";
+   public AssetsVersionObject imageTarget = new AssetsVersionObject();
+   public AssetsVersionObject displayImage = new AssetsVersionObject();
+   public AssetsVersionObject arSceneAndroid = new AssetsVersionObject();
+   public AssetsVersionObject arSceneIOS =  new AssetsVersionObject();
+   public List<AssetsVersionObject> dependenciesAssests = new List<AssetsVersionObject>();
+   public string url ="";
+   public bool enabled = true;
+}
+
+//资源加载器
+[LuaCallCSharp(GenFlag.No)]
+[CSharpCallLua] [DefaultExecutionOrder(-800)]
+public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
+{
+    public string ApplicationConfigUrl = "https://assets.example/think/config/android/appversionconfig";
+    public string masterMonobehaviouPath = "https://assets.example/think/scripts/android/masterManager.lua.txt";
+
+    public string ConfigPath = "";
+    public string PagePath = "";
+    public string DialogPath = "";
+    public string ARAssetsPath = "";
+    public string ScriptPath = "";
+
+    public VersionConfig defaultConfig;
+    public VersionConfig activeConfig;
+
+    private string baseServerUrl;
+    protected override void Awake()
+    {
+        base.Awake();
+    }
+
+    public bool checkAssetBundleLoaded(string path)
+    {
+        return false;
+    }
+
+
+    public void tryDownloadAllLuaScripts(Action finishCallback)
+    {
+        var downloadGroup = new DownloadGroup();
+
+        var tasks = new List<DownloadTask>();
+        foreach (var item in activeConfig.luaScriptsObjects)
+        {
+            var task = new DownloadTask
+            {
+                fromUrl = baseServerUrl + ScriptPath + (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + item.assetPath,
+                destUrl = Application.persistentDataPath + ScriptPath + item.assetPath,
+                taskName = item.UniqueName,
+                payload = item
+            };
+            if (Singleton<MasterManager>.Instance.playerDataManager.GetInt("APP_LUA_SCRIPT_PREFIX"+item.UniqueName) < item.version)
+            {
+                if (File.Exists(task.destUrl))
+                {
+                    File.Delete(task.destUrl);
+                }
+                tasks.Add(task);
+            }
+            else
+            {
+                if (!File.Exists(task.destUrl))
+                {
+                    Singleton<MasterManager>.Instance.playerDataManager.Delete("APP_LUA_SCRIPT_PREFIX" + task.taskName);
+                    tasks.Add(task);
+                }
+            }
+        }
+        Singleton<MasterManager>.Instance.httpHelper.DownloadMultiFiles(tasks, (total,cur) =>
+        {
+           Debug.Log(string.Format("{0}/{1}",cur,total));
+        }, () =>
+        {
+            finishCallback();
+            foreach (var item in tasks)
+            {
+                Debug.Log("文件:"+item.fromUrl+"下载完成写入:"+item.destUrl);
+                Singleton<MasterManager>.Instance.playerDataManager.SaveInt("APP_LUA_SCRIPT_PREFIX"+item.taskName,((AssetsVersionObject)item.payload).version);
+
+            }
+        });
+    }
+
+    public void tryDownloadAllPages(Action finishCallback)
+    {
+       
+        var tasks = new List<DownloadTask>();
+        foreach (var item in activeConfig.pagesVersionObjects)
+        {
+            var task = new DownloadTask
+            {
+                fromUrl = baseServerUrl + PagePath + (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + item.assetPath,
+                destUrl = Application.persistentDataPath + PagePath + item.assetPath,
+                taskName = item.UniqueName,
+                payload = item
+            };
+            var localVersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<AssetsVersionObject>("APP_GAME_PAGE_" + item.UniqueName);
+            var localFilePath = Application.persistentDataPath + PagePath + item.assetPath;
+            if (localVersion == null || localVersion.version < item.version)
+            {
+                if (File.Exists(localFilePath))
+                {
+                    File.Delete(localFilePath);
+                }
+                tasks.Add(task);
+            }
+            else
+            {
+                if (!File.Exists(localFilePath))
+                {
+                    tasks.Add(task);
+                    Singleton<MasterManager>.Instance.playerDataManager.Delete("APP_GAME_PAGE_" + task.taskName);
+                }
+            }
+        }
+        Singleton<MasterManager>.Instance.httpHelper.DownloadMultiFiles(tasks, (total,cur) =>
+        {
+            Debug.Log(string.Format("{0}/{1}",cur,total));
+        }, () =>
+        {
+            finishCallback();
+            foreach (var item in tasks)
+            {
+                Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_" + item.taskName,((AssetsVersionObject)item.payload));
+            }
+        });
+    }
+    public void InitConfig(Action callback)
+    {
+       
+        Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+        {
+            fromUrl = ApplicationConfigUrl,
+            destUrl = Application.persistentDataPath + ConfigPath + "/appOnlineVersionConfig"
+        }, null,
+        (error)=>
+        {
+            
+            if (File.Exists(Application.persistentDataPath + ConfigPath + "/appOnlineVersionConfig"))
+            {
+                var config = AssetBundle.LoadFromFile(Application.persistentDataPath + ConfigPath +
+                                                                     "/appOnlineVersionConfig");
+                var configObj = config.LoadAsset<VersionConfig>("appVersionConfig");
+                activeConfig = configObj;
+            }
+            else
+            {
+                activeConfig = defaultConfig;
+            }
+            baseServerUrl = activeConfig.baseServerUrl;
+            tryDownloadAllLuaScripts(callback);
+        }, () =>
+        {
+            
+            var config = AssetBundle.LoadFromFile(Application.persistentDataPath + ConfigPath +
+                "/appOnlineVersionConfig");
+            var configObj = config.LoadAsset<VersionConfig>("appVersionConfig");
+            activeConfig = configObj;
+            baseServerUrl = activeConfig.baseServerUrl;
+            tryDownloadAllLuaScripts(callback);
+
+        });
+    }
+
+    public string getLuaScript(string v)
+    {
+        var configItem = activeConfig.luaScriptsObjects.Find(item => item.UniqueName == v);
+        if (configItem != null && File.Exists(Application.persistentDataPath + ScriptPath + configItem.assetPath))
+        {
+            return File.ReadAllText(Application.persistentDataPath + ScriptPath + configItem.assetPath,System.Text.Encoding.UTF8);
+        }
+        else
+        {
+            return @"
+            print('没有找到名字为" + v +
+                   @"的脚本文件')
+        ";
+        }
+    }
+
+    public string getLuaByName(string fileName)
+    {
+        print(Application.persistentDataPath + ScriptPath + fileName);
+        if (File.Exists(Application.persistentDataPath + ScriptPath + fileName))
+        {
+            return File.ReadAllText(Application.persistentDataPath + ScriptPath + fileName,System.Text.Encoding.UTF8);
+        }
+        else
+        {
+            return @"
+            print('没有找到名字为" + fileName +
+                   @"的脚本文件')
+        ";
+        }
+    }
+    /// <summary>
+    /// 加载UIpage
+    /// </summary>
+    public void loadPageByPath(string path, Action<BaseUIPage> callback)
+    {
+        if (activeConfig.pagesVersionObjects.Exists(p => p.UniqueName == path))
+        {
+           var config =  activeConfig.pagesVersionObjects.Find(p => p.UniqueName == path);
+
+            var localVersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<AssetsVersionObject>("APP_GAME_PAGE_"+path);
+
+            var dstPath = Application.persistentDataPath + PagePath +  config.assetPath;
+           
+
+            if (localVersion != null)
+            {
+                if (localVersion.version >= config.version && File.Exists(dstPath))
+                {
+                    loadPageFromFile(dstPath,callback);
+                    return;
+                }
+
+                if (File.Exists(dstPath))
+                {
+                    File.Delete(dstPath);
+                }
+            }
+
+            Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+            {
+                fromUrl = baseServerUrl + PagePath +  (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + config.assetPath,
+                destUrl = dstPath
+            }, null, null, () =>
+            {
+                loadPageFromFile(dstPath,callback);
+                Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_"+path,config);
+            });
+           
+        }
+        else
+        {
+            callback(null);
+        }
+    }
+
+    private void loadPageFromFile(string path,Action<BaseUIPage> callback)
+    {
+        try
+        {
+            if (File.Exists(path))
+            {
+                var assets = AssetBundle.LoadFromFile(path);
+                var ins = Instantiate(assets.LoadAsset<GameObject>(Path.GetFileName(path))).GetComponent<BaseUIPage>();
+                callback(ins);
+                assets.Unload(false);
+            }
+            else
+            {
+                callback(null);
+            }
+        }
+        catch (Exception e)
+        {
+            print(e.Message);
+            callback(null);    
+        }
+    }
+    /// <summary>
+    /// 加载弹窗
+    /// </summary>
+    /// <param name="path">弹窗包文件</param>
+    public BaseDialog loadDialogByPath(string path)
+    {
+        return null;
+    }
+    /// <summary>
+    /// Config
+    /// </summary>
+    public VersionConfig loadConfigByPath(string path)
+    {
+        Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+        {
+            fromUrl = ApplicationConfigUrl,
+            destUrl = Application.persistentDataPath + ConfigPath + "/appOnlineVersionConfig"
+        }, null, null, () =>
+        {
+            var config = AssetBundle.LoadFromFile(Application.persistentDataPath + ConfigPath +
+                                                  "/appOnlineVersionConfig");
+            var configObj = config.LoadAsset<VersionConfig>("appVersionConfig");
+            print(JsonUtility.ToJson(configObj));
+        });
+        
+        try
+        {
+            if (File.Exists(Application.persistentDataPath + ConfigPath + "/appOnlineVersionConfig"))
+            {
+                var config = AssetBundle.LoadFromFile(Application.persistentDataPath + ConfigPath +
+                                                      "/appOnlineVersionConfig");
+
+                var configObj = config.LoadAsset<VersionConfig>("appVersionConfig");
+                return configObj;
+            }
+        }
+        catch (Exception e)
+        {
+            print(e.Message);
+        }
+        
+        print("没有找到可用的配置文件，直接使用默认配置");
+        return defaultConfig;
+    }
+    /// <summary>
+    /// Assets
+    /// </summary>
+    public BaseDialog loadAssetsByPath<T>(string path)
+    {
+        return null;
+    }
+
+    private bool checkVersion(ARSceneVersionGroup group)
+    {
+        var localVsersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<ARSceneVersionGroup>("APP_GAME_AR_ASSETS_" + group.uniqueName);
+        if (localVsersion!=null)
+        {
+            var needUpdate = true;
+            //检查AR场景
+            print(Application.persistentDataPath + ARAssetsPath + group.basePath +"/android"+ localVsersion.arSceneAndroid.assetPath);
+            if (group.arSceneAndroid.version > localVsersion.arSceneAndroid.version && File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath+"/android" + localVsersion.arSceneAndroid.assetPath))
+            {
+                Debug.Log("删除");
+                File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath +"/android"+ localVsersion.arSceneAndroid.assetPath);
+                needUpdate = false;
+
+            }else if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/android"+ localVsersion.arSceneAndroid.assetPath))
+            {
+                needUpdate = false;
+                localVsersion.arSceneAndroid.version = -1;
+            }
+
+            //检查图片数据
+            
+            if (localVsersion.imageTarget.version < group.imageTarget.version)
+            {
+                var names = group.imageTarget.assetPath.Split(';');
+                foreach (var item in names)
+                {
+                    if (File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item))
+                    {
+                        File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item);
+                        needUpdate = false;
+
+                    }
+                    else if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item))
+                    {
+                        needUpdate = false;
+                        localVsersion.imageTarget.version = -1;
+                    }
+                }
+              
+            }
+            else
+            {
+                var names = group.imageTarget.assetPath.Split(';');
+                foreach (var item in names)
+                {
+                    if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item))
+                    {
+                        needUpdate = false;
+                        localVsersion.imageTarget.version = -1;
+                    }
+                }
+            }
+            //dependenciesAss检查
+            foreach (var item in group.dependenciesAssests)
+            {
+                var locals = localVsersion.dependenciesAssests.Find(i => i.UniqueName == item.UniqueName);
+                if (locals == null || locals.version <item.version)
+                {
+                    
+                    if (File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +item.assetPath))
+                    {
+                        File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath + item.assetPath);
+                        needUpdate = false;
+                    }
+                }
+                else
+                {
+                    if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +item.assetPath))
+                    {
+                        needUpdate = false;
+                        locals.version = -1;
+
+                    }
+                }
+            }
+            Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_"+group.uniqueName,localVsersion);
+            return needUpdate;
+        }
+        else
+        {
+            if (Directory.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath))
+            {
+               Directory.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath,true);
+            }
+            return false;
+        }
+        
+    }
+
+    public void loadArAssetsGroupByName(string name,Action callback =null,Action<long,long> progress = null,Action<string> errorCallback=null)
+    {
+        var group = activeConfig.aRSceneVersionGroups.Find(g=>g.uniqueName ==name);
+        if (group != null)
+        {
+            loadArAssetsGroup(group, callback, progress,errorCallback);
+        }
+    }
+    public void loadArAssetsGroup(ARSceneVersionGroup group,Action callback,Action<long,long> progress,Action<string> errorCallback)
+    {
+        var needUpdate = !checkVersion(group);
+        
+        var imageTargetNames = group.imageTarget.assetPath.Split(';');
+        var androidScenePath ="/android"+ group.arSceneAndroid.assetPath;
+        
+        print("need update"+needUpdate);
+        var sceneFilePath = baseServerUrl + ARAssetsPath +group.basePath + androidScenePath;
+        
+        var assetsPath = Application.persistentDataPath +ARAssetsPath+ group.basePath + androidScenePath;
+
+        var imagePaths = new List<string>();
+        var tasks = new List<DownloadTask>();
+
+        foreach (var item in imageTargetNames)
+        {
+            var imageTargetPath = baseServerUrl+ ARAssetsPath + group.basePath + "/imageTargets"+item;
+            imagePaths.Add(Application.persistentDataPath + ARAssetsPath + group.basePath + "/imageTargets" + item);
+
+            if (needUpdate)
+            {
+                tasks.Add(new DownloadTask
+                {
+                    destUrl =  Application.persistentDataPath + ARAssetsPath + group.basePath + "/imageTargets" + item,
+                    fromUrl =  imageTargetPath
+                });
+            }
+        }
+
+        if (needUpdate)
+        {
+            tasks.Add(new DownloadTask
+            {
+                destUrl = Application.persistentDataPath + ARAssetsPath + group.basePath + androidScenePath,
+                fromUrl = baseServerUrl+ ARAssetsPath + group.basePath  + androidScenePath
+            });
+        }
+
+        foreach (var item in group.dependenciesAssests)
+        {
+            var denpendcyPath = baseServerUrl + ARAssetsPath + group.basePath + item.assetPath;
+            if (needUpdate)
+            {
+                tasks.Add(new DownloadTask
+                {
+                    destUrl = Application.persistentDataPath + ARAssetsPath + group.basePath + item.assetPath,
+                    fromUrl = baseServerUrl + ARAssetsPath + group.basePath + item.assetPath
+                });
+            }
+        }
+
+        if (!needUpdate)
+        {
+            print("run with local data");
+            GetAssetBundle(assetsPath, imagePaths,callback);
+        }else {
+            Singleton<MasterManager>.Instance.httpHelper.DownloadMultiFiles(tasks, progress, () =>
+            {
+                Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_" + group.uniqueName,group);
+                GetAssetBundle(assetsPath,imagePaths,callback);
+            }, errorCallback);
+        }
+    }
+ 
+    void GetAssetBundle(string assetsPath,List<string> imagePaths,System.Action callback)
+    {
+        StartCoroutine(getAssetBundle(assetsPath,imagePaths,callback));
+    }
+    private IEnumerator getAssetBundle(string assetsPath,List<string> imagePath,System.Action callback)
+    {
+        yield return new WaitForEndOfFrame();
+        var arAssetBundle = AssetBundle.LoadFromFile(assetsPath);
+
+        try
+        {
+            DynamicARLoadHelper.AddTargets(imagePath,arAssetBundle.LoadAsset<GameObject>(Path.GetFileName(assetsPath)));
+        }
+        catch (Exception e)
+        {
+            print(e.Message);
+        }
+       
+        
+        yield return new WaitForSeconds(1);
+        arAssetBundle.Unload(false);
+        if (callback!=null)
+        {
+            callback();
+        }
+        
+        
+    }
+
+
+    public void preloadMasterLua( Action callback)
+    {
+        var lastContent =  "";
+                        
+        if (File.Exists(Application.persistentDataPath + ScriptPath + "/masterManager.lua.txt"))
+        {
+            lastContent = File.ReadAllText(Application.persistentDataPath + ScriptPath + "/masterManager.lua.txt");
+        }
+
+            Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+            {
+                fromUrl = masterMonobehaviouPath,
+                destUrl = Application.persistentDataPath + ScriptPath + "/masterManager.lua.txt"
+            }, null, (err) =>
+            {
+                if (callback!=null)
+                {
+                    callback();
+                }
+            }, () =>
+            {
+                if (callback!=null)
+                {
+                    callback();
+                }
+            });
+
+    }
+}
