@@ -10,11 +10,13 @@ public class CustomVoidARBehaviour : ImageTargetController
     {
         TargetFound += onFind;
         TargetLost += onLost;
+        TargetLoad += OnLoaded;
+        TargetUnload += OnUnLoaded;
     }
 
     private void OnLoaded(Target target, bool status)
     {
-        if (tempObject.GetComponent<LuaARBehaviour>())
+        if (tempObject && tempObject.GetComponent<LuaARBehaviour>())
         {
             tempObject.GetComponent<LuaARBehaviour>().OnLoaded(target, status);
 
@@ -23,7 +25,7 @@ public class CustomVoidARBehaviour : ImageTargetController
 
     private void OnUnLoaded(Target target, bool status)
     {
-        if (tempObject.GetComponent<LuaARBehaviour>())
+        if (tempObject && tempObject.GetComponent<LuaARBehaviour>())
         {
             tempObject.GetComponent<LuaARBehaviour>().OnUnLoaded(target, status);
         }

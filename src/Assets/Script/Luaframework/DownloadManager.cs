@@ -182,13 +182,26 @@ public class MyHttpHelper :IHttpHelper
     }
 
 
-    private IEnumerator httpGetTexture()
+    private IEnumerator httpGetTexture(string url, Action<Texture2D> action = null)
     {
-        yield return null;
+        var request = UnityWebRequestTexture.GetTexture(url);
+        yield return request.SendWebRequest();
+
+        action?.Invoke(DownloadHandlerTexture.GetContent(request));
     }
-    private IEnumerator httpAudio()
+    private IEnumerator httpAudio(string url, Action<AudioClip> action = null)
     {
-        yield return null;
+        var request = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.WAV);
+        yield return request.SendWebRequest();
+
+        action?.Invoke(DownloadHandlerAudioClip.GetContent(request));
+    }
+    private IEnumerator httpGetAssetsBundle(string url, Action<AssetBundle> action = null)
+    {
+        var request = UnityWebRequestAssetBundle.GetAssetBundle(url);
+        yield return request.SendWebRequest();
+
+        action?.Invoke(DownloadHandlerAssetBundle.GetContent(request));
     }
     public void CancelDownload(string url)
     {
@@ -201,22 +214,27 @@ public class MyHttpHelper :IHttpHelper
 
     public void HttpGet(string url, Action<UnityWebRequest> callback = null)
     {
+        MasterManager.Instance.StartCoroutine(httpGet(url, callback));
     }
 
     public void HttpPost(string url, Dictionary<string, string> paramsData, Action<UnityWebRequest> callback = null)
     {
+        MasterManager.Instance.StartCoroutine(httpPost(url, paramsData, callback));
     }
 
     public void HttpGetAudio(string url, Action<AudioClip> callback = null)
     {
+        MasterManager.Instance.StartCoroutine(httpAudio(url, callback));
     }
 
     public void HttpGetTexture2D(string url, Action<Texture2D> callback = null)
     {
+        MasterManager.Instance.StartCoroutine(httpGetTexture(url, callback));
     }
 
     public void HttpGetAssetsBundle(string url, Action<AssetBundle> callback = null)
     {
+        MasterManager.Instance.StartCoroutine(httpGetAssetsBundle(url, callback));
     }
 
     public void DownloadMultiFiles(List<DownloadTask> tasks,Action<long, long> processCallback = null, Action finishCallback = null, Action<string> errcallback = null)

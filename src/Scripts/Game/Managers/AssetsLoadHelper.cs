@@ -66,6 +66,13 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
 
     public bool checkAssetBundleLoaded(string path)
     {
+        foreach (var bundle in AssetBundle.GetAllLoadedAssetBundles())
+        {
+            if (bundle.name == Path.GetFileName(path))
+            {
+                return true;
+            }
+        }
         return false;
     }
 
@@ -301,6 +308,14 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
     /// <param name="path">弹窗包文件</param>
     public BaseDialog loadDialogByPath(string path)
     {
+        var dstPath = Application.persistentDataPath + DialogPath + path;
+        if (File.Exists(dstPath))
+        {
+            var assets = AssetBundle.LoadFromFile(dstPath);
+            var ins = Instantiate(assets.LoadAsset<GameObject>(Path.GetFileName(dstPath))).GetComponent<BaseDialog>();
+            assets.Unload(false);
+            return ins;
+        }
         return null;
     }
     /// <summary>
