@@ -169,13 +169,13 @@ namespace UnityEngine.Networking
             lock (received) received.Write(buffer, 0, count);
         }
 
-        /// <summary>What has arrived so far.</summary>
+        /// <summary>What has arrived so far; null before anything has.</summary>
         public byte[] data
         {
-            get { lock (received) return received.ToArray(); }
+            get { lock (received) return received.Length == 0 ? null : received.ToArray(); }
         }
 
-        public string text => Encoding.UTF8.GetString(data);
+        public string text => Encoding.UTF8.GetString(data ?? new byte[0]);
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -186,7 +186,7 @@ namespace UnityEngine.Networking
 
         public static Texture2D GetContent(UnityWebRequest www)
         {
-            var d = www.downloadHandler.data;
+            var d = www.downloadHandler.data ?? new byte[0];
             if (d.Length < 24 || !d.Take(8).SequenceEqual(png)) return null;
             return new Texture2D(BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(20)));
         }
@@ -196,7 +196,7 @@ namespace UnityEngine.Networking
     {
         public static AudioClip GetContent(UnityWebRequest www)
         {
-            var d = www.downloadHandler.data;
+            var d = www.downloadHandler.data ?? new byte[0];
             if (d.Length < 12 || Encoding.ASCII.GetString(d, 0, 4) != "RIFF" || Encoding.ASCII.GetString(d, 8, 4) != "WAVE") return null;
             int channels = 0, frequency = 0, bits = 0;
             for (var p = 12; p + 8 <= d.Length;)
@@ -219,7 +219,7 @@ namespace UnityEngine.Networking
 
     public class DownloadHandlerAssetBundle : DownloadHandler
     {
-        public static AssetBundle GetContent(UnityWebRequest www) => AssetBundle.Load(www.downloadHandler.data, Path.GetFileName(new Uri(www.url).AbsolutePath));
+        public static AssetBundle GetContent(UnityWebRequest www) => AssetBundle.Load(www.downloadHandler.data ?? new byte[0], Path.GetFileName(new Uri(www.url).AbsolutePath));
     }
 
     public static class UnityWebRequestTexture
