@@ -63,26 +63,21 @@ namespace easyar
     public class ImageTargetParameters : IDisposable
     {
         internal Image image;
-        internal string name, uid, meta;
-        internal float scale = 1;
 
         public void setImage(Image image) => this.image = image;
 
-        public void setName(string name) => this.name = name;
+        public void setName(string name) { }
 
-        public void setScale(float scale) => this.scale = scale;
+        public void setScale(float scale) { }
 
-        public void setUid(string uid) => this.uid = uid;
+        public void setUid(string uid) { }
 
-        public void setMeta(string meta) => this.meta = meta;
+        public void setMeta(string meta) { }
 
         public void Dispose() { }
     }
 
-    public class Target
-    {
-        internal string name;
-    }
+    public class Target { }
 
     public class ImageTarget : Target
     {
@@ -91,14 +86,12 @@ namespace easyar
         public static Optional<ImageTarget> createFromParameters(ImageTargetParameters parameters) =>
             parameters.image == null
                 ? new Optional<ImageTarget>(null, false)
-                : new Optional<ImageTarget>(new ImageTarget { name = parameters.name, image = parameters.image.bytes }, true);
+                : new Optional<ImageTarget>(new ImageTarget { image = parameters.image.bytes }, true);
     }
 
     public enum PathType
     {
-        Absolute,
-        StreamingAssets,
-        None
+        Absolute
     }
 
     public static class FileUtil

@@ -78,7 +78,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly string method;
@@ -154,8 +154,6 @@ namespace UnityEngine.Networking
             }
             done = true;
         }
-
-        public void Dispose() { }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }

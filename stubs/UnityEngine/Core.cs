@@ -41,7 +41,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         LinuxPlayer,
-        Android,
         IPhonePlayer
     }
 

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is Component c) return (T)(Object)Instantiate(c.gameObject).GetComponent(c.GetType());
             var go = PlayerLoop.Clone((GameObject)(Object)original, null);
             if (go.activeInHierarchy) PlayerLoop.SetActiveTree(go, true);
             return (T)(Object)go;
@@ -80,8 +79,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.Where(c => c).OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => c && type.IsInstanceOfType(c));
-
         public void SetActive(bool value)
         {
             if (value == active) return;
@@ -113,8 +110,6 @@ namespace UnityEngine
         public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {

@@ -6,7 +6,7 @@ using KeraLua;
 
 namespace XLua
 {
-    public class LuaEnv : IDisposable
+    public class LuaEnv
     {
         internal readonly Lua L;
         internal readonly ObjectTranslator translator;
@@ -47,8 +47,6 @@ namespace XLua
             l.NewTable();
             return new LuaTable(l.Ref(LuaRegistry.Index), this);
         }
-
-        public void Dispose() { }
     }
 
     public class LuaException : Exception
@@ -168,9 +166,8 @@ namespace XLua
     {
         internal LuaFunction(int reference, LuaEnv env) : base(reference, env) { }
 
-        public object[] Call(params object[] args) => Call(args, null);
-
-        internal object[] Call(object[] args, Type returnType)
+        /// <summary>What a delegate made from this function runs.</summary>
+        internal object Invoke(object[] args, Type returnType)
         {
             var t = env.translator;
             var l = t.current;
@@ -178,13 +175,7 @@ namespace XLua
             l.CheckStack(args.Length + 1);
             Push(l);
             foreach (var arg in args) t.Push(l, arg);
-            return t.PCall(l, top, args.Length, returnType);
-        }
-
-        /// <summary>What a delegate made from this function runs.</summary>
-        internal object Invoke(object[] args, Type returnType)
-        {
-            var results = Call(args, returnType);
+            var results = t.PCall(l, top, args.Length, returnType == typeof(void) ? null : returnType);
             return returnType == typeof(void) || results.Length == 0 ? null : results[0];
         }
     }
