@@ -28,10 +28,7 @@ function onDestroy() Log('destroy') end");
         Scene.Frames(1);
         Assert.Contains("CustomLuaBehavior: destroy", Scene.Output);
     }
-}
 
-public class LuaScriptTests
-{
     [Fact]
     public void NoScriptStaysInert()
     {

@@ -82,20 +82,13 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
 
-        public static void SetString(string key, string value)
-        {
-            Values[key] = value;
-            Save();
-        }
+        public static void SetString(string key, string value) => Values[key] = value;
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
+        public static void DeleteKey(string key) => Values.Remove(key);
 
+        /// <summary>Writes the prefs to PlayerPrefs.json under persistentDataPath.</summary>
         public static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));

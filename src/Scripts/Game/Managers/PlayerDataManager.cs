@@ -17,6 +17,7 @@ public class PlayerDataManager
     public void Delete(string key)
     {
         PlayerPrefs.DeleteKey(key);
+        PlayerPrefs.Save();
     }
 
     public T GetObject<T>(string key) where T : class
