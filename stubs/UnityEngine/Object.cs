@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public override string ToString() => name;
+        public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj) => PlayerLoop.pendingDestroys.Add(obj);
 
