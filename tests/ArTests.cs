@@ -107,6 +107,7 @@ public class ArTests
         DynamicARLoadHelper.AddTargets(new List<string> { b, c }, Prefab(""));
         Add(b, c);
         DynamicARLoadHelper.UnloadAllTargets();
+        Assert.Single(Scene.Output.Split('\n'), l => l.Contains(a + "卸载"));
         Scene.Frames(1);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CustomVoidARBehaviour>());
         DynamicARLoadHelper.AddTargets(new List<string> { b }, Prefab(""));

@@ -44,6 +44,11 @@ public class DownloadTests
         Assert.Equal("HTTP/1.1 404 Not Found", errors[1]);
         Scene.Frames(3);
         Assert.Equal(1, finished);
+
+        Http.DownloadFile(new DownloadTask { fromUrl = Scene.Cut, destUrl = Scene.Data + "/cut.bin" }, null, errors.Add, () => finished++);
+        Scene.Until(() => errors.Count == 3);
+        Scene.Frames(3);
+        Assert.Equal(1, finished);
     }
 
     [Fact]
@@ -88,6 +93,19 @@ public class DownloadTests
         Assert.Equal(1, finished);
         Assert.Equal((28000L, 28000L), progress);
         Assert.All(tasks, t => Assert.Equal(File.ReadAllBytes(Path.Combine(Scene.Root, "multi", Path.GetFileName(t.destUrl))), File.ReadAllBytes(t.destUrl)));
+
+        Scene.Put("multi/3", Random(5000));
+        File.SetLastWriteTimeUtc(Path.Combine(Scene.Root, "multi/3"), DateTime.UtcNow.AddHours(1));
+        Http.DownloadMultiFiles(tasks, null, () => finished++);
+        Scene.Until(() => finished == 2);
+        Assert.Equal(Random(5000), File.ReadAllBytes(tasks[2].destUrl));
+
+        var errors = new List<string>();
+        Http.DownloadMultiFiles(new List<DownloadTask> { tasks[0], new DownloadTask { fromUrl = Scene.Cut, destUrl = Scene.Data + "/multi/cut" } }, null, () => finished++, errors.Add);
+        Scene.Until(() => errors.Count > 0);
+        Scene.Frames(3);
+        Assert.Single(errors);
+        Assert.Equal(2, finished);
     }
 
     [Fact]

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 public class EventTests
@@ -8,15 +10,18 @@ public class EventTests
     {
         Scene.New(Scene.NoServer);
         var got = new List<CustomEventArgs>();
+        var other = new List<CustomEventArgs>();
         UnityEngine.Events.UnityAction<CustomEventArgs> listener = got.Add;
         EventManager.FireEvent("sync-nobody", new CustomEventArgs());
         EventManager.RegisterEvent("sync", listener);
+        EventManager.RegisterEvent("sync", other.Add);
         var args = new CustomEventArgs { IntArg = 3 };
         EventManager.FireEvent("sync", args);
         Assert.Same(args, Assert.Single(got));
         EventManager.RemoveEvent("sync", listener);
         EventManager.FireEvent("sync", args);
         Assert.Single(got);
+        Assert.Equal(2, other.Count);
     }
 
     [Fact]
@@ -36,6 +41,13 @@ public class EventTests
         Assert.Equal(2, got.Count);
         Scene.Frames(10, 0.1f);
         Assert.Equal(new[] { "async", "queued", "delay" }, got);
+
+        var count = 0;
+        var workers = Enumerable.Range(0, 4).Select(_ => Task.Run(() =>
+        {
+            for (var i = 0; i < 20000; i++) EventManager.QueueRunMainThread(() => count++);
+        })).ToArray();
+        Scene.Until(() => workers.All(w => w.IsCompleted) && count == 80000);
     }
 
     [Fact]

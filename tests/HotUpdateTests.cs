@@ -72,6 +72,11 @@ public class HotUpdateTests
             Run(run);
             Assert.Equal("v3", File.ReadAllText(Scene.Data + local));
         }
+
+        Helper.activeConfig.pagesVersionObjects[0].version = 3;
+        File.Delete(Path.Combine(Scene.Root, "think/pages/android/main"));
+        Run(Helper.tryDownloadAllPages);
+        Assert.Equal(2, new PlayerDataManager().GetObject<AssetsVersionObject>("APP_GAME_PAGE_main").version);
     }
 
     [Fact]
@@ -86,6 +91,9 @@ public class HotUpdateTests
         page = null;
         Run(done => Helper.loadPageByPath("main", p => { page = p; done(); }));
         Assert.NotNull(page);
+        Helper.activeConfig.pagesVersionObjects[0].version = 2;
+        Run(done => Helper.loadPageByPath("main", p => { page = p; done(); }));
+        Assert.Null(page);
         Run(done => Helper.loadPageByPath("nothing", p => { page = p; done(); }));
         Assert.Null(page);
 
@@ -129,5 +137,10 @@ public class HotUpdateTests
         Helper.activeConfig.aRSceneVersionGroups[0].imageTarget.version = 2;
         Run(done => Helper.loadArAssetsGroupByName("g1", done));
         Assert.Equal(DownloadTests.Png(3, 3), File.ReadAllBytes(images + "a.png"));
+
+        Helper.activeConfig.aRSceneVersionGroups[0].dependenciesAssests.Add(new AssetsVersionObject { UniqueName = "dep2", assetPath = "/dep2.bin", version = 1 });
+        Scene.Put("think/ar/g1/dep2.bin", "dep2");
+        Run(done => Helper.loadArAssetsGroupByName("g1", done));
+        Assert.Equal("dep2", File.ReadAllText(Scene.Data + "/ar/g1/dep2.bin"));
     }
 }

@@ -16,6 +16,8 @@ public static class Scene
     public const string NoServer = "http://127.0.0.1:1";
     public static readonly string Root = Directory.CreateTempSubdirectory("assets").FullName;
     public static readonly string Server;
+    /// <summary>Its HEAD says 1000 bytes; its GET sends 10 and drops the connection.</summary>
+    public static string Cut => Server + "/cut";
     static StringWriter output;
 
     static Scene()
@@ -25,6 +27,14 @@ public static class Scene
         {
             var form = await context.Request.ReadFormAsync();
             await context.Response.WriteAsync(string.Join("&", form.Select(f => f.Key + "=" + f.Value)));
+        });
+        app.Map("/cut", async context =>
+        {
+            context.Response.ContentLength = 1000;
+            if (context.Request.Method == "HEAD") return;
+            await context.Response.Body.WriteAsync(new byte[10]);
+            await context.Response.Body.FlushAsync();
+            context.Abort();
         });
         app.StartAsync().Wait();
         Server = app.Urls.First();

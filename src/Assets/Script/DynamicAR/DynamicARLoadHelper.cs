@@ -124,8 +124,8 @@ public static class DynamicARLoadHelper
         for (int i = 0; i < customVoidARBehaviours.Count; i++)
         {
             var mono = customVoidARBehaviours[i];
-            UnloadTarget(customVoidARBehaviours[i]);
             if (!mono) continue;
+            UnloadTarget(customVoidARBehaviours[i]);
             GameObject.DestroyImmediate(mono);
 
         }

@@ -135,7 +135,7 @@ public class MyHttpHelper :IHttpHelper
                 request.SetRequestHeader("Range", "bytes=" + fileLength + "-" + totalLength);
                 request.SendWebRequest();
                 int index = 0;
-                while (!request.isHttpError && !request.isNetworkError && !request.isDone || fileLength < totalLength)
+                while (!request.isHttpError && !request.isNetworkError && (!request.isDone || fileLength < totalLength))
                 {
                     if (group.stop)
                     {
@@ -162,6 +162,10 @@ public class MyHttpHelper :IHttpHelper
 
                         progressCallback?.Invoke(totalLength, fileLength);
                     }
+                }
+                if (!group.stop && (request.isHttpError || request.isNetworkError))
+                {
+                    errorCallback?.Invoke(request.error);
                 }
                 yield return request.isDone;
             }
@@ -256,7 +260,7 @@ public class MyHttpHelper :IHttpHelper
                     countStatus.Add(task.fromUrl, false);
                     MasterManager.Instance.StartCoroutine(getFileLength(task, () => {
                         countStatus[task.fromUrl] = true;
-                    }, errorCallback));
+                    }, (err) => { countStatus[task.fromUrl] = true; errorCallback?.Invoke(err); }));
                 }
             }
             yield return new WaitUntil(() => !countStatus.ContainsValue(false));
@@ -303,6 +307,10 @@ public class MyHttpHelper :IHttpHelper
             task.modified = true;
 
         }
+        if (task.modified && File.Exists(task.destUrl))
+        {
+            File.Delete(task.destUrl);
+        }
         if (!Directory.Exists(Path.GetDirectoryName(task.destUrl)))
         {
             Directory.CreateDirectory(Path.GetDirectoryName(task.destUrl));
@@ -321,7 +329,7 @@ public class MyHttpHelper :IHttpHelper
         long current = 0;
 
         bool error = false;
-        yield return MasterManager.Instance.StartCoroutine(getFilesTotalLength(tasks, () => { }, (err) => { error = true; errorCallback?.Invoke(err); }));
+        yield return MasterManager.Instance.StartCoroutine(getFilesTotalLength(tasks, () => { }, (err) => { if (!error) errorCallback?.Invoke(err); error = true; }));
 
         if (error)
         {
@@ -351,7 +359,7 @@ public class MyHttpHelper :IHttpHelper
                                                 }
                                                 processCallback?.Invoke(total, current);
                                             }
-                        , (str) => Debug.Log(str), () =>
+                        , (str) => { Debug.Log(str); if (!error) errorCallback?.Invoke(str); error = true; countStatus[task.fromUrl] = true; }, () =>
                         {
                             countStatus[task.fromUrl] = true; finishCount++;
 
@@ -359,6 +367,10 @@ public class MyHttpHelper :IHttpHelper
                 }
             }
             yield return new WaitUntil(() => !countStatus.ContainsValue(false));
+            if (error)
+            {
+                yield break;
+            }
             taskIndex += Max;
         }
 

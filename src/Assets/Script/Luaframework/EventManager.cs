@@ -25,6 +25,7 @@ public class EventManager : Singleton<EventManager>
 {
     public class CustomEvent : UnityEvent<CustomEventArgs>
     {
+        public List<UnityAction<CustomEventArgs>> runtimeListeners = new List<UnityAction<CustomEventArgs>>();
     }
 
     static Dictionary<string, CustomEvent> eventDictionary = new Dictionary<string, CustomEvent>();
@@ -38,7 +39,10 @@ public class EventManager : Singleton<EventManager>
 
     public static void QueueRunMainThread(System.Action action)
     {
-        actionQueues.Enqueue(action);
+        lock (actionQueues)
+        {
+            actionQueues.Enqueue(action);
+        }
     }
 
     private void Update()
@@ -56,7 +60,12 @@ public class EventManager : Singleton<EventManager>
         {
             for (int i = 0; i < actionQueues.Count; i++)
             {
-                actionQueues.Dequeue().Invoke();
+                System.Action action;
+                lock (actionQueues)
+                {
+                    action = actionQueues.Dequeue();
+                }
+                action.Invoke();
             }
         }
 
@@ -84,14 +93,16 @@ public class EventManager : Singleton<EventManager>
             eventDictionary.Add(e, new CustomEvent());
         }
         eventDictionary[e].AddListener(action);
+        eventDictionary[e].runtimeListeners.Add(action);
     }
     public static void RemoveEvent(string e, UnityAction<CustomEventArgs> action)
     {
         if (eventDictionary.ContainsKey(e))
         {
             eventDictionary[e].RemoveListener(action);
+            eventDictionary[e].runtimeListeners.Remove(action);
             //移除没有引用的事件
-            if (eventDictionary[e].GetPersistentEventCount() == 0)
+            if (eventDictionary[e].GetPersistentEventCount() == 0 && eventDictionary[e].runtimeListeners.Count == 0)
             {
                 eventDictionary.Remove(e);
             }

@@ -120,7 +120,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                 Singleton<MasterManager>.Instance.playerDataManager.SaveInt("APP_LUA_SCRIPT_PREFIX"+item.taskName,((AssetsVersionObject)item.payload).version);
 
             }
-        });
+        }, (error) => finishCallback());
     }
 
     public void tryDownloadAllPages(Action finishCallback)
@@ -165,7 +165,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             {
                 Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_" + item.taskName,((AssetsVersionObject)item.payload));
             }
-        });
+        }, (error) => finishCallback());
     }
     public void InitConfig(Action callback)
     {
@@ -267,7 +267,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             {
                 fromUrl = baseServerUrl + PagePath +  (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + config.assetPath,
                 destUrl = dstPath
-            }, null, null, () =>
+            }, null, (error) => callback(null), () =>
             {
                 loadPageFromFile(dstPath,callback);
                 Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_"+path,config);
@@ -368,18 +368,21 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         if (localVsersion!=null)
         {
             var needUpdate = true;
+            var arScene = Application.platform == RuntimePlatform.IPhonePlayer ? group.arSceneIOS : group.arSceneAndroid;
+            var localScene = Application.platform == RuntimePlatform.IPhonePlayer ? localVsersion.arSceneIOS : localVsersion.arSceneAndroid;
+            var localScenePath = (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + localScene.assetPath;
             //检查AR场景
-            print(Application.persistentDataPath + ARAssetsPath + group.basePath +"/android"+ localVsersion.arSceneAndroid.assetPath);
-            if (group.arSceneAndroid.version > localVsersion.arSceneAndroid.version && File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath+"/android" + localVsersion.arSceneAndroid.assetPath))
+            print(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath);
+            if (arScene.version > localScene.version && File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath))
             {
                 Debug.Log("删除");
-                File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath +"/android"+ localVsersion.arSceneAndroid.assetPath);
+                File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath);
                 needUpdate = false;
 
-            }else if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/android"+ localVsersion.arSceneAndroid.assetPath))
+            }else if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath))
             {
                 needUpdate = false;
-                localVsersion.arSceneAndroid.version = -1;
+                localScene.version = -1;
             }
 
             //检查图片数据
@@ -425,8 +428,8 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                     if (File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +item.assetPath))
                     {
                         File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath + item.assetPath);
-                        needUpdate = false;
                     }
+                    needUpdate = false;
                 }
                 else
                 {
@@ -465,7 +468,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         var needUpdate = !checkVersion(group);
         
         var imageTargetNames = group.imageTarget.assetPath.Split(';');
-        var androidScenePath ="/android"+ group.arSceneAndroid.assetPath;
+        var androidScenePath = Application.platform == RuntimePlatform.IPhonePlayer ? "/ios" + group.arSceneIOS.assetPath : "/android" + group.arSceneAndroid.assetPath;
         
         print("need update"+needUpdate);
         var sceneFilePath = baseServerUrl + ARAssetsPath +group.basePath + androidScenePath;
