@@ -120,10 +120,6 @@ public class MyHttpHelper :IHttpHelper
         DownloadGroup group = downloadGroupDictionary[task.fromUrl];
         long totalLength = task.total;
         long fileLength = 0;
-        if (task.modified && File.Exists(task.destUrl))
-        {
-            File.Delete(task.destUrl);
-        }
         using (FileStream fs = new FileStream(task.destUrl, FileMode.OpenOrCreate, FileAccess.Write))
         {
             fileLength = fs.Length;
@@ -329,7 +325,8 @@ public class MyHttpHelper :IHttpHelper
         long current = 0;
 
         bool error = false;
-        yield return MasterManager.Instance.StartCoroutine(getFilesTotalLength(tasks, () => { }, (err) => { if (!error) errorCallback?.Invoke(err); error = true; }));
+        Action<string> onError = (err) => { if (!error) errorCallback?.Invoke(err); error = true; };
+        yield return MasterManager.Instance.StartCoroutine(getFilesTotalLength(tasks, () => { }, onError));
 
         if (error)
         {
@@ -359,7 +356,7 @@ public class MyHttpHelper :IHttpHelper
                                                 }
                                                 processCallback?.Invoke(total, current);
                                             }
-                        , (str) => { Debug.Log(str); if (!error) errorCallback?.Invoke(str); error = true; countStatus[task.fromUrl] = true; }, () =>
+                        , (str) => { Debug.Log(str); onError(str); countStatus[task.fromUrl] = true; }, () =>
                         {
                             countStatus[task.fromUrl] = true; finishCount++;
 
