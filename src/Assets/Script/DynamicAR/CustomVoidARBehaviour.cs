@@ -4,7 +4,7 @@ using easyar;
 public class CustomVoidARBehaviour : ImageTargetController
 {
     private GameObject targetPrefab;
-    public GameObject TagetPrefab { get; set; }
+    public GameObject TargetPrefab { get; set; }
     private GameObject tempObject;
     void Awake()
     {
@@ -36,7 +36,7 @@ public class CustomVoidARBehaviour : ImageTargetController
         EventManager.FireEvent("OnARFind", new CustomEventArgs() { target = this.gameObject });
         if (!tempObject)
         {
-            tempObject = GameObject.Instantiate(TagetPrefab);
+            tempObject = GameObject.Instantiate(TargetPrefab);
             tempObject.transform.SetParent(transform, false);
         }
         tempObject.SetActive(true);

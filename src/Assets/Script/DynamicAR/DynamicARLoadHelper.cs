@@ -52,12 +52,12 @@ public static class DynamicARLoadHelper
 			if (imageTarget.OnSome)
 			{
 				var target = imageTarget.Value;
-                var v = new GameObject(name).AddComponent<CustomVoidARBehaviour>();
-                v.SourceType = CustomVoidARBehaviour.DataSource.Target;
-                v.TargetSource = target;
-                v.Tracker = ImageTracker;
-                v.TagetPrefab = prefab;
-                customVoidARBehaviours.Add(v);
+                var controller = new GameObject(name).AddComponent<CustomVoidARBehaviour>();
+                controller.SourceType = CustomVoidARBehaviour.DataSource.Target;
+                controller.TargetSource = target;
+                controller.Tracker = ImageTracker;
+                controller.TargetPrefab = prefab;
+                customVoidARBehaviours.Add(controller);
 			}
 			else
 			{
@@ -83,7 +83,7 @@ public static class DynamicARLoadHelper
 	}
 
 
-	public static IEnumerator LoadImageBuffer(easyar.Buffer buffer, string name, float scale, GameObject target)
+	public static IEnumerator LoadImageBuffer(easyar.Buffer buffer, string name, float scale, GameObject targetPrefab)
 	{
 		using (buffer)
 		{
@@ -104,7 +104,7 @@ public static class DynamicARLoadHelper
 			}
 			using (var image = imageOptional.Value)
 			{
-				CreateMultipleTargetFromOneImage(image, 10, name, 1, target);
+				CreateMultipleTargetFromOneImage(image, 10, name, 1, targetPrefab);
 			}
 		}
 
