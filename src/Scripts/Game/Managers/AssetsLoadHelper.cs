@@ -79,8 +79,6 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
 
     public void tryDownloadAllLuaScripts(Action finishCallback)
     {
-        var downloadGroup = new DownloadGroup();
-
         var tasks = new List<DownloadTask>();
         foreach (var item in activeConfig.luaScriptsObjects)
         {
@@ -204,9 +202,9 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         });
     }
 
-    public string getLuaScript(string v)
+    public string getLuaScript(string scriptName)
     {
-        var configItem = activeConfig.luaScriptsObjects.Find(item => item.UniqueName == v);
+        var configItem = activeConfig.luaScriptsObjects.Find(item => item.UniqueName == scriptName);
         if (configItem != null && File.Exists(Application.persistentDataPath + ScriptPath + configItem.assetPath))
         {
             return File.ReadAllText(Application.persistentDataPath + ScriptPath + configItem.assetPath,System.Text.Encoding.UTF8);
@@ -214,7 +212,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         else
         {
             return @"
-            print('没有找到名字为" + v +
+            print('没有找到名字为" + scriptName +
                    @"的脚本文件')
         ";
         }
@@ -364,12 +362,12 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
 
     private bool checkVersion(ARSceneVersionGroup group)
     {
-        var localVsersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<ARSceneVersionGroup>("APP_GAME_AR_ASSETS_" + group.uniqueName);
-        if (localVsersion!=null)
+        var localVersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<ARSceneVersionGroup>("APP_GAME_AR_ASSETS_" + group.uniqueName);
+        if (localVersion!=null)
         {
-            var needUpdate = true;
+            var upToDate = true;
             var arScene = Application.platform == RuntimePlatform.IPhonePlayer ? group.arSceneIOS : group.arSceneAndroid;
-            var localScene = Application.platform == RuntimePlatform.IPhonePlayer ? localVsersion.arSceneIOS : localVsersion.arSceneAndroid;
+            var localScene = Application.platform == RuntimePlatform.IPhonePlayer ? localVersion.arSceneIOS : localVersion.arSceneAndroid;
             var localScenePath = (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + localScene.assetPath;
             //检查AR场景
             print(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath);
@@ -377,17 +375,17 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             {
                 Debug.Log("删除");
                 File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath);
-                needUpdate = false;
+                upToDate = false;
 
             }else if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath + localScenePath))
             {
-                needUpdate = false;
+                upToDate = false;
                 localScene.version = -1;
             }
 
             //检查图片数据
             
-            if (localVsersion.imageTarget.version < group.imageTarget.version)
+            if (localVersion.imageTarget.version < group.imageTarget.version)
             {
                 var names = group.imageTarget.assetPath.Split(';');
                 foreach (var item in names)
@@ -395,13 +393,13 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                     if (File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item))
                     {
                         File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item);
-                        needUpdate = false;
+                        upToDate = false;
 
                     }
                     else if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item))
                     {
-                        needUpdate = false;
-                        localVsersion.imageTarget.version = -1;
+                        upToDate = false;
+                        localVersion.imageTarget.version = -1;
                     }
                 }
               
@@ -413,36 +411,36 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                 {
                     if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +"/imageTargets"+ item))
                     {
-                        needUpdate = false;
-                        localVsersion.imageTarget.version = -1;
+                        upToDate = false;
+                        localVersion.imageTarget.version = -1;
                     }
                 }
             }
             //dependenciesAss检查
             foreach (var item in group.dependenciesAssests)
             {
-                var locals = localVsersion.dependenciesAssests.Find(i => i.UniqueName == item.UniqueName);
-                if (locals == null || locals.version <item.version)
+                var localDependency = localVersion.dependenciesAssests.Find(i => i.UniqueName == item.UniqueName);
+                if (localDependency == null || localDependency.version <item.version)
                 {
                     
                     if (File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +item.assetPath))
                     {
                         File.Delete(Application.persistentDataPath + ARAssetsPath + group.basePath + item.assetPath);
                     }
-                    needUpdate = false;
+                    upToDate = false;
                 }
                 else
                 {
                     if(!File.Exists(Application.persistentDataPath + ARAssetsPath + group.basePath +item.assetPath))
                     {
-                        needUpdate = false;
-                        locals.version = -1;
+                        upToDate = false;
+                        localDependency.version = -1;
 
                     }
                 }
             }
-            Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_"+group.uniqueName,localVsersion);
-            return needUpdate;
+            Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_"+group.uniqueName,localVersion);
+            return upToDate;
         }
         else
         {
@@ -468,12 +466,11 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         var needUpdate = !checkVersion(group);
         
         var imageTargetNames = group.imageTarget.assetPath.Split(';');
-        var androidScenePath = Application.platform == RuntimePlatform.IPhonePlayer ? "/ios" + group.arSceneIOS.assetPath : "/android" + group.arSceneAndroid.assetPath;
+        var scenePath = Application.platform == RuntimePlatform.IPhonePlayer ? "/ios" + group.arSceneIOS.assetPath : "/android" + group.arSceneAndroid.assetPath;
         
         print("need update"+needUpdate);
-        var sceneFilePath = baseServerUrl + ARAssetsPath +group.basePath + androidScenePath;
         
-        var assetsPath = Application.persistentDataPath +ARAssetsPath+ group.basePath + androidScenePath;
+        var assetsPath = Application.persistentDataPath +ARAssetsPath+ group.basePath + scenePath;
 
         var imagePaths = new List<string>();
         var tasks = new List<DownloadTask>();
@@ -497,14 +494,13 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         {
             tasks.Add(new DownloadTask
             {
-                destUrl = Application.persistentDataPath + ARAssetsPath + group.basePath + androidScenePath,
-                fromUrl = baseServerUrl+ ARAssetsPath + group.basePath  + androidScenePath
+                destUrl = Application.persistentDataPath + ARAssetsPath + group.basePath + scenePath,
+                fromUrl = baseServerUrl+ ARAssetsPath + group.basePath  + scenePath
             });
         }
 
         foreach (var item in group.dependenciesAssests)
         {
-            var denpendcyPath = baseServerUrl + ARAssetsPath + group.basePath + item.assetPath;
             if (needUpdate)
             {
                 tasks.Add(new DownloadTask
