@@ -93,9 +93,9 @@ namespace XLua.CSObjectWrap
             
                 
                 {
-                    string bundleName = LuaAPI.lua_tostring(L, 2);
+                    string path = LuaAPI.lua_tostring(L, 2);
                     
-                        var gen_ret = gen_to_be_invoked.checkAssetBundleLoaded( bundleName );
+                        var gen_ret = gen_to_be_invoked.checkAssetBundleLoaded( path );
                         LuaAPI.lua_pushboolean(L, gen_ret);
                     
                     
@@ -120,8 +120,8 @@ namespace XLua.CSObjectWrap
                 
                 
                 {
-                    System.Action onProcess = translator.GetDelegate<System.Action>(L, 2);
-                    gen_to_be_invoked.tryDownloadAllLuaScripts( onProcess );
+                    System.Action finishCallback = translator.GetDelegate<System.Action>(L, 2);
+                    gen_to_be_invoked.tryDownloadAllLuaScripts( finishCallback );
                     
                     
                     
@@ -145,8 +145,8 @@ namespace XLua.CSObjectWrap
                 
                 
                 {
-                    System.Action onProgress = translator.GetDelegate<System.Action>(L, 2);
-                    gen_to_be_invoked.tryDownloadAllPages( onProgress );
+                    System.Action finishCallback = translator.GetDelegate<System.Action>(L, 2);
+                    gen_to_be_invoked.tryDownloadAllPages( finishCallback );
                     
                     
                     
@@ -170,8 +170,8 @@ namespace XLua.CSObjectWrap
                 
                 
                 {
-                    System.Action onComplete = translator.GetDelegate<System.Action>(L, 2);
-                    gen_to_be_invoked.InitConfig( onComplete );
+                    System.Action callback = translator.GetDelegate<System.Action>(L, 2);
+                    gen_to_be_invoked.InitConfig( callback );
                     
                     
                     
@@ -224,9 +224,9 @@ namespace XLua.CSObjectWrap
             
                 
                 {
-                    string scriptName = LuaAPI.lua_tostring(L, 2);
+                    string fileName = LuaAPI.lua_tostring(L, 2);
                     
-                        var gen_ret = gen_to_be_invoked.getLuaByName( scriptName );
+                        var gen_ret = gen_to_be_invoked.getLuaByName( fileName );
                         LuaAPI.lua_pushstring(L, gen_ret);
                     
                     
@@ -252,8 +252,8 @@ namespace XLua.CSObjectWrap
                 
                 {
                     string path = LuaAPI.lua_tostring(L, 2);
-                    System.Action<BaseUIPage> onDone = translator.GetDelegate<System.Action<BaseUIPage>>(L, 3);
-                    gen_to_be_invoked.loadPageByPath( path, onDone );
+                    System.Action<BaseUIPage> callback = translator.GetDelegate<System.Action<BaseUIPage>>(L, 3);
+                    gen_to_be_invoked.loadPageByPath( path, callback );
                     
                     
                     
@@ -277,9 +277,9 @@ namespace XLua.CSObjectWrap
                 
                 
                 {
-                    string dialog_path = LuaAPI.lua_tostring(L, 2);
+                    string path = LuaAPI.lua_tostring(L, 2);
                     
-                        var gen_ret = gen_to_be_invoked.loadDialogByPath( dialog_path );
+                        var gen_ret = gen_to_be_invoked.loadDialogByPath( path );
                         translator.Push(L, gen_ret);
                     
                     
@@ -338,12 +338,12 @@ namespace XLua.CSObjectWrap
                 {
                     if((gen_param_count == 5)&& (LuaAPI.lua_isnil(L, 2) || LuaAPI.lua_type(L, 2) == LuaTypes.LUA_TSTRING)&& translator.Assignable<System.Action>(L, 3)&& translator.Assignable<System.Action<long, long>>(L, 4)&& translator.Assignable<System.Action<string>>(L, 5)) 
                     {
-                        string scriptGroupName = LuaAPI.lua_tostring(L, 2);
-                        System.Action onComplete = translator.GetDelegate<System.Action>(L, 3);
-                        System.Action<long, long> onProcess = translator.GetDelegate<System.Action<long, long>>(L, 4);
-                        System.Action<string> onError = translator.GetDelegate<System.Action<string>>(L, 5);
+                        string name = LuaAPI.lua_tostring(L, 2);
+                        System.Action callback = translator.GetDelegate<System.Action>(L, 3);
+                        System.Action<long, long> progress = translator.GetDelegate<System.Action<long, long>>(L, 4);
+                        System.Action<string> errorCallback = translator.GetDelegate<System.Action<string>>(L, 5);
                         
-                        gen_to_be_invoked.loadArAssetsGroupByName( scriptGroupName, onComplete, onProcess, onError );
+                        gen_to_be_invoked.loadArAssetsGroupByName( name, callback, progress, errorCallback );
                         
                         
                         
@@ -351,11 +351,11 @@ namespace XLua.CSObjectWrap
                     }
                     if((gen_param_count == 4)&& (LuaAPI.lua_isnil(L, 2) || LuaAPI.lua_type(L, 2) == LuaTypes.LUA_TSTRING)&& translator.Assignable<System.Action>(L, 3)&& translator.Assignable<System.Action<long, long>>(L, 4)) 
                     {
-                        string scriptGroupName = LuaAPI.lua_tostring(L, 2);
-                        System.Action onComplete = translator.GetDelegate<System.Action>(L, 3);
-                        System.Action<long, long> onProcess = translator.GetDelegate<System.Action<long, long>>(L, 4);
+                        string name = LuaAPI.lua_tostring(L, 2);
+                        System.Action callback = translator.GetDelegate<System.Action>(L, 3);
+                        System.Action<long, long> progress = translator.GetDelegate<System.Action<long, long>>(L, 4);
                         
-                        gen_to_be_invoked.loadArAssetsGroupByName( scriptGroupName, onComplete, onProcess, null );
+                        gen_to_be_invoked.loadArAssetsGroupByName( name, callback, progress, null );
                         
                         
                         
@@ -363,10 +363,10 @@ namespace XLua.CSObjectWrap
                     }
                     if((gen_param_count == 3)&& (LuaAPI.lua_isnil(L, 2) || LuaAPI.lua_type(L, 2) == LuaTypes.LUA_TSTRING)&& translator.Assignable<System.Action>(L, 3)) 
                     {
-                        string scriptGroupName = LuaAPI.lua_tostring(L, 2);
-                        System.Action onComplete = translator.GetDelegate<System.Action>(L, 3);
+                        string name = LuaAPI.lua_tostring(L, 2);
+                        System.Action callback = translator.GetDelegate<System.Action>(L, 3);
                         
-                        gen_to_be_invoked.loadArAssetsGroupByName( scriptGroupName, onComplete, null, null );
+                        gen_to_be_invoked.loadArAssetsGroupByName( name, callback, null, null );
                         
                         
                         
@@ -374,9 +374,9 @@ namespace XLua.CSObjectWrap
                     }
                     if((gen_param_count == 2)&& (LuaAPI.lua_isnil(L, 2) || LuaAPI.lua_type(L, 2) == LuaTypes.LUA_TSTRING)) 
                     {
-                        string scriptGroupName = LuaAPI.lua_tostring(L, 2);
+                        string name = LuaAPI.lua_tostring(L, 2);
                         
-                        gen_to_be_invoked.loadArAssetsGroupByName( scriptGroupName, null, null, null );
+                        gen_to_be_invoked.loadArAssetsGroupByName( name, null, null, null );
                         
                         
                         
@@ -402,11 +402,11 @@ namespace XLua.CSObjectWrap
                 
                 
                 {
-                    ARSceneVersionGroup scriptGroup = (ARSceneVersionGroup)translator.GetObject(L, 2, typeof(ARSceneVersionGroup));
-                    System.Action onComplete = translator.GetDelegate<System.Action>(L, 3);
-                    System.Action<long, long> onProcess = translator.GetDelegate<System.Action<long, long>>(L, 4);
-                    System.Action<string> onError = translator.GetDelegate<System.Action<string>>(L, 5);
-                    gen_to_be_invoked.loadArAssetsGroup( scriptGroup, onComplete, onProcess, onError );
+                    ARSceneVersionGroup group = (ARSceneVersionGroup)translator.GetObject(L, 2, typeof(ARSceneVersionGroup));
+                    System.Action callback = translator.GetDelegate<System.Action>(L, 3);
+                    System.Action<long, long> progress = translator.GetDelegate<System.Action<long, long>>(L, 4);
+                    System.Action<string> errorCallback = translator.GetDelegate<System.Action<string>>(L, 5);
+                    gen_to_be_invoked.loadArAssetsGroup( group, callback, progress, errorCallback );
                     
                     
                     
@@ -430,8 +430,8 @@ namespace XLua.CSObjectWrap
                 
                 
                 {
-                    System.Action _onCompleted = translator.GetDelegate<System.Action>(L, 2);
-                    gen_to_be_invoked.preloadMasterLua( _onCompleted );
+                    System.Action callback = translator.GetDelegate<System.Action>(L, 2);
+                    gen_to_be_invoked.preloadMasterLua( callback );
                     
                     
                     
