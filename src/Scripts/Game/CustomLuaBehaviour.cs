@@ -63,7 +63,7 @@ public class CustomLuaBehaviour : SerializedMonoBehaviour
         {
             try
             {
-                selfScript = Singleton<AssetsLoadHelper>.Instance.getLuaScript(luaAssetsName);
+                selfScript = AssetsLoadHelper.Instance.getLuaScript(luaAssetsName);
             }
             catch (Exception)
             {
@@ -207,16 +207,16 @@ public class CustomLuaBehaviour : SerializedMonoBehaviour
 
     public void Log(string message)
     {
-        Singleton<MasterManager>.Instance.logger.Log(!useAssets?"CustomLuaBehavior":"CustomLuaBehavior_"+luaAssetsName,message);
+        MasterManager.Instance.logger.Log(!useAssets?"CustomLuaBehavior":"CustomLuaBehavior_"+luaAssetsName,message);
     }
 
     public void Error(string message)
     {
-        Singleton<MasterManager>.Instance.logger.LogError(!useAssets?"CustomLuaBehavior":"CustomLuaBehavior_"+luaAssetsName,message);
+        MasterManager.Instance.logger.LogError(!useAssets?"CustomLuaBehavior":"CustomLuaBehavior_"+luaAssetsName,message);
     }
 
     public void Warning(string message)
     {
-        Singleton<MasterManager>.Instance.logger.LogWarning(!useAssets?"CustomLuaBehavior":"CustomLuaBehavior_"+luaAssetsName,message);
+        MasterManager.Instance.logger.LogWarning(!useAssets?"CustomLuaBehavior":"CustomLuaBehavior_"+luaAssetsName,message);
     }
 }

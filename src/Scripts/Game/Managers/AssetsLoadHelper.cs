@@ -89,7 +89,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                 taskName = item.UniqueName,
                 payload = item
             };
-            if (Singleton<MasterManager>.Instance.playerDataManager.GetInt("APP_LUA_SCRIPT_PREFIX"+item.UniqueName) < item.version)
+            if (MasterManager.Instance.playerDataManager.GetInt("APP_LUA_SCRIPT_PREFIX"+item.UniqueName) < item.version)
             {
                 if (File.Exists(task.destUrl))
                 {
@@ -101,12 +101,12 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             {
                 if (!File.Exists(task.destUrl))
                 {
-                    Singleton<MasterManager>.Instance.playerDataManager.Delete("APP_LUA_SCRIPT_PREFIX" + task.taskName);
+                    MasterManager.Instance.playerDataManager.Delete("APP_LUA_SCRIPT_PREFIX" + task.taskName);
                     tasks.Add(task);
                 }
             }
         }
-        Singleton<MasterManager>.Instance.httpHelper.DownloadMultiFiles(tasks, (total,cur) =>
+        MasterManager.Instance.httpHelper.DownloadMultiFiles(tasks, (total,cur) =>
         {
            Debug.Log(string.Format("{0}/{1}",cur,total));
         }, () =>
@@ -115,7 +115,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             foreach (var item in tasks)
             {
                 Debug.Log("文件:"+item.fromUrl+"下载完成写入:"+item.destUrl);
-                Singleton<MasterManager>.Instance.playerDataManager.SaveInt("APP_LUA_SCRIPT_PREFIX"+item.taskName,((AssetsVersionObject)item.payload).version);
+                MasterManager.Instance.playerDataManager.SaveInt("APP_LUA_SCRIPT_PREFIX"+item.taskName,((AssetsVersionObject)item.payload).version);
 
             }
         }, (error) => finishCallback());
@@ -134,7 +134,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                 taskName = item.UniqueName,
                 payload = item
             };
-            var localVersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<AssetsVersionObject>("APP_GAME_PAGE_" + item.UniqueName);
+            var localVersion = MasterManager.Instance.playerDataManager.GetObject<AssetsVersionObject>("APP_GAME_PAGE_" + item.UniqueName);
             var localFilePath = Application.persistentDataPath + PagePath + item.assetPath;
             if (localVersion == null || localVersion.version < item.version)
             {
@@ -149,11 +149,11 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                 if (!File.Exists(localFilePath))
                 {
                     tasks.Add(task);
-                    Singleton<MasterManager>.Instance.playerDataManager.Delete("APP_GAME_PAGE_" + task.taskName);
+                    MasterManager.Instance.playerDataManager.Delete("APP_GAME_PAGE_" + task.taskName);
                 }
             }
         }
-        Singleton<MasterManager>.Instance.httpHelper.DownloadMultiFiles(tasks, (total,cur) =>
+        MasterManager.Instance.httpHelper.DownloadMultiFiles(tasks, (total,cur) =>
         {
             Debug.Log(string.Format("{0}/{1}",cur,total));
         }, () =>
@@ -161,14 +161,14 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             finishCallback();
             foreach (var item in tasks)
             {
-                Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_" + item.taskName,((AssetsVersionObject)item.payload));
+                MasterManager.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_" + item.taskName,item.payload);
             }
         }, (error) => finishCallback());
     }
     public void InitConfig(Action callback)
     {
        
-        Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+        MasterManager.Instance.httpHelper.DownloadFile(new DownloadTask
         {
             fromUrl = ApplicationConfigUrl,
             destUrl = Application.persistentDataPath + ConfigPath + "/appOnlineVersionConfig"
@@ -242,7 +242,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
         {
            var config =  activeConfig.pagesVersionObjects.Find(p => p.UniqueName == path);
 
-            var localVersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<AssetsVersionObject>("APP_GAME_PAGE_"+path);
+            var localVersion = MasterManager.Instance.playerDataManager.GetObject<AssetsVersionObject>("APP_GAME_PAGE_"+path);
 
             var dstPath = Application.persistentDataPath + PagePath +  config.assetPath;
            
@@ -261,14 +261,14 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                 }
             }
 
-            Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+            MasterManager.Instance.httpHelper.DownloadFile(new DownloadTask
             {
                 fromUrl = baseServerUrl + PagePath +  (Application.platform == RuntimePlatform.IPhonePlayer ? "/ios":"/android") + config.assetPath,
                 destUrl = dstPath
             }, null, (error) => callback(null), () =>
             {
                 loadPageFromFile(dstPath,callback);
-                Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_"+path,config);
+                MasterManager.Instance.playerDataManager.SaveObject("APP_GAME_PAGE_"+path,config);
             });
            
         }
@@ -321,7 +321,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
     /// </summary>
     public VersionConfig loadConfigByPath(string path)
     {
-        Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+        MasterManager.Instance.httpHelper.DownloadFile(new DownloadTask
         {
             fromUrl = ApplicationConfigUrl,
             destUrl = Application.persistentDataPath + ConfigPath + "/appOnlineVersionConfig"
@@ -362,7 +362,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
 
     private bool checkVersion(ARSceneVersionGroup group)
     {
-        var localVersion = Singleton<MasterManager>.Instance.playerDataManager.GetObject<ARSceneVersionGroup>("APP_GAME_AR_ASSETS_" + group.uniqueName);
+        var localVersion = MasterManager.Instance.playerDataManager.GetObject<ARSceneVersionGroup>("APP_GAME_AR_ASSETS_" + group.uniqueName);
         if (localVersion!=null)
         {
             var upToDate = true;
@@ -439,7 +439,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
                     }
                 }
             }
-            Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_"+group.uniqueName,localVersion);
+            MasterManager.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_"+group.uniqueName,localVersion);
             return upToDate;
         }
         else
@@ -516,9 +516,9 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             print("run with local data");
             GetAssetBundle(assetsPath, imagePaths,callback);
         }else {
-            Singleton<MasterManager>.Instance.httpHelper.DownloadMultiFiles(tasks, progress, () =>
+            MasterManager.Instance.httpHelper.DownloadMultiFiles(tasks, progress, () =>
             {
-                Singleton<MasterManager>.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_" + group.uniqueName,group);
+                MasterManager.Instance.playerDataManager.SaveObject("APP_GAME_AR_ASSETS_" + group.uniqueName,group);
                 GetAssetBundle(assetsPath,imagePaths,callback);
             }, errorCallback);
         }
@@ -563,7 +563,7 @@ public class AssetsLoadHelper : Singleton<AssetsLoadHelper>
             lastContent = File.ReadAllText(Application.persistentDataPath + ScriptPath + "/masterManager.lua.txt");
         }
 
-            Singleton<MasterManager>.Instance.httpHelper.DownloadFile(new DownloadTask
+            MasterManager.Instance.httpHelper.DownloadFile(new DownloadTask
             {
                 fromUrl = masterMonobehaviouPath,
                 destUrl = Application.persistentDataPath + ScriptPath + "/masterManager.lua.txt"
