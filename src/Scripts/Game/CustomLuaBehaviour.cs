@@ -79,10 +79,10 @@ public class CustomLuaBehaviour : SerializedMonoBehaviour
         if (!envInit)
         {
             envInit = true;
-            luaEnv.DoString("util = require 'xlua.util'","chunk",null);
+            luaEnv.DoString("util = require 'xlua.util'");
         }
 
-        selfEnv = luaEnv.NewTable(); ;
+        selfEnv = luaEnv.NewTable();
         var metaTable = luaEnv.NewTable();
         metaTable.Set("__index", luaEnv.Global);
         selfEnv.SetMetaTable(metaTable);
