@@ -3,7 +3,6 @@ using easyar;
 
 public class CustomVoidARBehaviour : ImageTargetController
 {
-    private GameObject targetPrefab;
     public GameObject TargetPrefab { get; set; }
     private GameObject tempObject;
     void Awake()

@@ -125,7 +125,7 @@ public static class DynamicARLoadHelper
         {
             var mono = customVoidARBehaviours[i];
             if (!mono) continue;
-            UnloadTarget(customVoidARBehaviours[i]);
+            UnloadTarget(mono);
             GameObject.DestroyImmediate(mono);
 
         }
