@@ -124,8 +124,7 @@ public class HotUpdateTests
         Scene.Put("think/ar/g1/dep.bin", "dep");
         Helper.loadArAssetsGroupByName("nothing", () => throw new Exception("no such group"));
         Run(done => Helper.loadArAssetsGroupByName("g1", done));
-        Assert.Contains("完成添加识别物 --" + images + "a.png", Scene.Output);
-        Assert.Contains("完成添加识别物 --" + images + "b.png", Scene.Output);
+        Scene.Until(() => Scene.Output.Contains("完成添加识别物 --" + images + "a.png") && Scene.Output.Contains("完成添加识别物 --" + images + "b.png"));
         Assert.Equal("dep", File.ReadAllText(Scene.Data + "/ar/g1/dep.bin"));
         Assert.Equal(1, new PlayerDataManager().GetObject<ARSceneVersionGroup>("APP_GAME_AR_ASSETS_g1").imageTarget.version);
 
